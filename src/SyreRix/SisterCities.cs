@@ -1084,7 +1084,25 @@ public class SisterCities : Form
 				else if( n == 2 )
 				{
 					if( Building[ this.MouseLocation ].Type != 0 )
+					{
+						this.ZeroCommand();
+						this.Mode		=	GameMode.WorkerUpgrade;
+
+						for( int i = 0; i < SPR_WORKER; i++ )
+							this.BuildId[i] = 0;
+
+						// Listed in Info order, as RenderBuildScreen draws them.
+						int u			= 1;
+						for( int i=0; i<20; i++ )
+						{
+							if( Info[i].UpgradeFrom == Building[ this.MouseLocation ].Type && Info[i].Level <= Data.Level )
+							{
+								this.BuildId[u] = this.Info[i].Type;
+								u++;
+							}
+						}
 						return;
+					}
 
 					this.ZeroCommand();
 					this.Mode		=	GameMode.WorkerBuild;
@@ -1274,7 +1292,7 @@ public class SisterCities : Form
 		/// <summary>
 		/// Advances one month: resets each worker's per-turn flags, charges 50 gold per worker,
 		/// counts down building timers, pays building yields, subtracts level upkeep, clamps, then
-		/// checks for defeat.
+		/// raises the city level when CheckLevelReq allows, then checks for defeat.
 		/// </summary>
 		public						void				TurnEnd()
 		{
@@ -1335,6 +1353,10 @@ public class SisterCities : Form
 			// Clamping runs after all income and upkeep, so a stat may go negative during the pass
 			// and only the final total is cut to the 0..50000 or 0..10000 range.
 			Data.CheckBounds();
+
+			// The city grows a level once its four stats together pass CheckLevelReq.
+			if( CheckLevelReq( Data.Level , Data.Agriculture + Data.Industry + Data.Education + Data.Religion ) == 1 )
+				Data.Level++;
 
 			this.CheckGameEnd();
 		}
