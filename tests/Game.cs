@@ -49,11 +49,6 @@ public class Game : SisterCities
 			OnPaint( new PaintEventArgs( g , new Rectangle( 0 , 0 , 800 , 600 ) ) );
 		return b;
 	}
-
-	public static string FirstLine( int slot )
-	{
-		return File.ReadAllLines( "save" + slot + ".txt" )[0];
-	}
 }
 
 /// <summary>

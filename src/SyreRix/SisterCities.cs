@@ -1083,13 +1083,14 @@ public class SisterCities : Form
 				}
 				else if( n == 2 )
 				{
+					this.ZeroCommand();
+
+					for( int i = 0; i < SPR_WORKER; i++ )
+						this.BuildId[i] = 0;
+
 					if( Building[ this.MouseLocation ].Type != 0 )
 					{
-						this.ZeroCommand();
 						this.Mode		=	GameMode.WorkerUpgrade;
-
-						for( int i = 0; i < SPR_WORKER; i++ )
-							this.BuildId[i] = 0;
 
 						// Listed in Info order, as RenderBuildScreen draws them.
 						int u			= 1;
@@ -1104,11 +1105,7 @@ public class SisterCities : Form
 						return;
 					}
 
-					this.ZeroCommand();
 					this.Mode		=	GameMode.WorkerBuild;
-
-					for( int i = 0; i < SPR_WORKER; i++ )
-						this.BuildId[i] = 0;
 
 					// Slot 0 of BuildId stays 0 and c starts at 1, so the list starts at 1 and 0
 					// stays free to mean that no building is chosen.
