@@ -215,7 +215,7 @@ public class SisterCities : Form
 			}
 			// MouseLocation uses the same 13-wide numbering as GetNumber, so this highlights the
 			// selected cell.
-			if( MouseLocation == (y * SPR_BUILD_TEXT) + (x) )
+			if( MouseLocation == GetNumber(y,x) )
 			{
 				Sprites[SPR_GROUND].Draw( g , 3 , 15 + (x * 58) , 28 + (y * 64) + ((x%2 == 0) ? 0 : 32 ) );
 			}
@@ -223,7 +223,7 @@ public class SisterCities : Form
 			if( Workers[ GetNumber(y,x) ].Type > 0 )
 			{
 				Sprites[SPR_WORKER].Draw( g , 0 , 15 + (x * 58) , 28 + (y * 64) + ((x%2 == 0) ? 0 : 32 ) );
-				if( MouseLocation == (y * SPR_BUILD_TEXT) + (x) )
+				if( MouseLocation == GetNumber(y,x) )
 				{
 					if( CommandWorker == 1 )
 					{
@@ -233,7 +233,7 @@ public class SisterCities : Form
 				}
 			}
 
-			if( MoveLocation[ (y * SPR_BUILD_TEXT) + (x) ] == 1 )
+			if( MoveLocation[ GetNumber(y,x) ] == 1 )
 			{
 				Sprites[SPR_GROUND].Draw( g , 2 , 15 + (x * 58) , 28 + (y * 64) + ((x%2 == 0) ? 0 : 32 ) );
 			}
@@ -507,10 +507,7 @@ public class SisterCities : Form
 							 this.oy + y*64 + (x%2==0 ? 0 : 32) , 
 							 this.ox + 74 + x*58 - 16 , this.oy + 64 + y*64 + (x%2==0 ? 0 : 32) ) == 1 )
 						{
-							// SPR_BUILD_TEXT is 13, equal to maxX, so y*SPR_BUILD_TEXT+x gives the
-							// same number as GetNumber; changing either constant alone breaks that
-							// agreement.
-							return ( y * SPR_BUILD_TEXT + x );
+							return GetNumber( y , x );
 						}
 						
 						int px	= this.ox + x*58;
@@ -528,14 +525,14 @@ public class SisterCities : Form
 						// part of the hex inside the overlap with the previous column.
 						if( tr1.PointInsideTriangle2D( new Point(mx , my) , tr2 , tr3 ) == 1 )
 						{
-							return ( y * SPR_BUILD_TEXT + x );
+							return GetNumber( y , x );
 						}
 
 						// The right corner triangle mirrors it at px+58..px+74; clicks in the box
 						// but outside both triangles fall through to a later column.
 						if( tr4.PointInsideTriangle2D( new Point(mx , my) , tr5 , tr6 ) == 1 )
 						{
-							return ( y * SPR_BUILD_TEXT + x );
+							return GetNumber( y , x );
 						}
 					}
 				}
@@ -626,32 +623,32 @@ public class SisterCities : Form
 		private								void				AddGridMove( int y , int x , ref int[] r , int left )
 		{
 			if( InBounds(y-1,x) == 1 )
-				r[ ((y-1) * SPR_BUILD_TEXT) + x ] = 1;
+				r[ GetNumber( y-1 , x ) ] = 1;
 
 			if( InBounds(y+1,x) == 1 )
-				r[ ((y+1) * SPR_BUILD_TEXT) + x ] = 1;
+				r[ GetNumber( y+1 , x ) ] = 1;
 
 			if( InBounds(y,x-1) == 1 )
-				r[ ((y) * SPR_BUILD_TEXT) + x - 1 ] = 1;
+				r[ GetNumber( y , x-1 ) ] = 1;
 
 			if( InBounds(y,x+1) == 1 )
-				r[ ((y) * SPR_BUILD_TEXT) + x + 1 ] = 1;
+				r[ GetNumber( y , x+1 ) ] = 1;
 
 			if( x % 2 == 1 )
 			{
 				if( InBounds(y+1,x-1) == 1 )
-					r[ ((y+1) * SPR_BUILD_TEXT) + x - 1 ] = 1;
+					r[ GetNumber( y+1 , x-1 ) ] = 1;
 
 				if( InBounds(y+1,x+1) == 1 )
-					r[ ((y+1) * SPR_BUILD_TEXT) + x + 1 ] = 1;
+					r[ GetNumber( y+1 , x+1 ) ] = 1;
 			}
 			else
 			{
 				if( InBounds(y-1,x-1) == 1 )
-					r[ ((y-1) * SPR_BUILD_TEXT) + x - 1 ] = 1;
+					r[ GetNumber( y-1 , x-1 ) ] = 1;
 
 				if( InBounds(y-1,x+1) == 1 )
-					r[ ((y-1) * SPR_BUILD_TEXT) + x + 1 ] = 1;
+					r[ GetNumber( y-1 , x+1 ) ] = 1;
 			}
 
 			// The recursion continues through cells that InBounds refused, so a path may pass an
@@ -1432,7 +1429,7 @@ public class SisterCities : Form
 			{
 				for( int i=0; i<13; i++ )
 				{
-					this.MoveLocation[ (j*SPR_BUILD_TEXT) + i ] = 0;
+					this.MoveLocation[ GetNumber(j,i) ] = 0;
 				}
 			}
 		}
