@@ -247,13 +247,13 @@ public class SisterCities : Form
 			if( CommandBuild > 0 )
 			{
 				// Frame 39 marks the selected row; row r is drawn 14 pixels below row r-1.
-				Sprites[SPR_BUILD_TEXT].Draw( g , 39 , 266 , 206 + SPR_BUILD_BUTTON * (CommandBuild-1) );
+				Sprites[SPR_BUILD_TEXT].Draw( g , 39 , 266 , 206 + 14 * (CommandBuild-1) );
 			}
 			int n= 0;
 
-			for( int i=0;i<SPR_WORKER;i++ )
+			for( int i=0;i<10;i++ )
 			{
-				Sprites[SPR_BUILD_TEXT].Draw( g , 22 + i , 266 , 206 + n*SPR_BUILD_BUTTON );
+				Sprites[SPR_BUILD_TEXT].Draw( g , 22 + i , 266 , 206 + n*14 );
 				n++;
 			}
 
@@ -269,13 +269,13 @@ public class SisterCities : Form
 			
 			if( CommandBuild > 0 )
 			{
-				Sprites[SPR_BUILD_TEXT].Draw( g , 39 , 266 , 206 + SPR_BUILD_BUTTON * (CommandBuild-1) );
+				Sprites[SPR_BUILD_TEXT].Draw( g , 39 , 266 , 206 + 14 * (CommandBuild-1) );
 			}
 			int n= 0;
 
-			for( int i=0;i<SPR_WORKER;i++ )
+			for( int i=0;i<10;i++ )
 			{
-				Sprites[SPR_BUILD_TEXT].Draw( g , 22 + i , 266 , 206 + n*SPR_BUILD_BUTTON );
+				Sprites[SPR_BUILD_TEXT].Draw( g , 22 + i , 266 , 206 + n*14 );
 				n++;
 			}
 
@@ -301,10 +301,10 @@ public class SisterCities : Form
 					{
 						if( CommandBuild > 0 && CommandBuild == i )
 						{
-							Sprites[SPR_BUILD_TEXT].Draw( g , 39 , 266 , 206 + SPR_BUILD_BUTTON * n );
+							Sprites[SPR_BUILD_TEXT].Draw( g , 39 , 266 , 206 + 14 * n );
 							Sprites[SPR_DIALOG_INFO].Draw( g , i-2 , 405,205 );
 						}
-						Sprites[SPR_BUILD_TEXT].Draw( g , i-2 , 266 , 206 + n*SPR_BUILD_BUTTON );
+						Sprites[SPR_BUILD_TEXT].Draw( g , i-2 , 266 , 206 + n*14 );
 						n++;
 					}
 				}
@@ -312,10 +312,10 @@ public class SisterCities : Form
 				{
 					if( CommandBuild > 0 && CommandBuild == i )
 					{
-						Sprites[SPR_BUILD_TEXT].Draw( g , 39 , 266 , 206 + SPR_BUILD_BUTTON * n );
+						Sprites[SPR_BUILD_TEXT].Draw( g , 39 , 266 , 206 + 14 * n );
 						Sprites[SPR_DIALOG_INFO].Draw( g , i-2 , 405,205 );
 					}
-					Sprites[SPR_BUILD_TEXT].Draw( g , i-2 , 266 , 206 + n*SPR_BUILD_BUTTON );
+					Sprites[SPR_BUILD_TEXT].Draw( g , i-2 , 266 , 206 + n*14 );
 					n++;
 				}
 			}
@@ -373,10 +373,10 @@ public class SisterCities : Form
 			int n = 0;
 			// Slots start at 1, so row n of the list selects slot n+1 and no save file uses slot
 			// 0.
-			for( int i=1;i<SPR_WORKER;i++ )
+			for( int i=1;i<10;i++ )
 			{
-				if( this.InsideRectRegion( x , y , 266 , 206 + n*SPR_BUILD_BUTTON ,
-							             394 , 220 + n*SPR_BUILD_BUTTON ) == 1 )
+				if( this.InsideRectRegion( x , y , 266 , 206 + n*14 ,
+							             394 , 220 + n*14 ) == 1 )
 				{
 					CommandBuild = (int)i;
 				}
@@ -406,10 +406,10 @@ public class SisterCities : Form
 		public									int			CastleLoad( int x , int y )
 		{
 			int n = 0;
-			for( int i=1;i<SPR_WORKER;i++ )
+			for( int i=1;i<10;i++ )
 			{
-				if( this.InsideRectRegion( x , y , 266 , 206 + n*SPR_BUILD_BUTTON ,
-							             394 , 220 + n*SPR_BUILD_BUTTON ) == 1 )
+				if( this.InsideRectRegion( x , y , 266 , 206 + n*14 ,
+							             394 , 220 + n*14 ) == 1 )
 				{
 					CommandBuild = (int)i;
 				}
@@ -436,10 +436,10 @@ public class SisterCities : Form
 		public									int			CastleLoadFromScreen( int x , int y )
 		{
 			int n = 0;
-			for( int i=1;i<SPR_WORKER;i++ )
+			for( int i=1;i<10;i++ )
 			{
-				if( this.InsideRectRegion( x , y , 266 , 206 + n*SPR_BUILD_BUTTON ,
-							             394 , 220 + n*SPR_BUILD_BUTTON ) == 1 )
+				if( this.InsideRectRegion( x , y , 266 , 206 + n*14 ,
+							             394 , 220 + n*14 ) == 1 )
 				{
 					CommandBuild = (int)i;
 				}
@@ -1082,7 +1082,7 @@ public class SisterCities : Form
 				{
 					this.ZeroCommand();
 
-					for( int i = 0; i < SPR_WORKER; i++ )
+					for( int i = 0; i < BuildId.Length; i++ )
 						this.BuildId[i] = 0;
 
 					if( Building[ this.MouseLocation ].Type != 0 )
@@ -1183,12 +1183,12 @@ public class SisterCities : Form
 			else if( this.Mode == GameMode.WorkerBuild  )
 			{
 				int n = 0;
-				for( int i=1;i<SPR_WORKER;i++ )
+				for( int i=1;i<BuildId.Length;i++ )
 				{
 					if( this.BuildId[i] > 0 )
 					{
-						if( this.InsideRectRegion( p.X , p.Y , 266 , 206 + n*SPR_BUILD_BUTTON ,
-											394 , 220 + n*SPR_BUILD_BUTTON ) == 1 )
+						if( this.InsideRectRegion( p.X , p.Y , 266 , 206 + n*14 ,
+											394 , 220 + n*14 ) == 1 )
 						{
 							CommandBuild = BuildId[ i ];
 						}
@@ -1236,12 +1236,12 @@ public class SisterCities : Form
 			else if( this.Mode == GameMode.WorkerUpgrade )
 			{
 				int n = 0;
-				for( int i=1;i<SPR_WORKER;i++ )
+				for( int i=1;i<BuildId.Length;i++ )
 				{
 					if( this.BuildId[i] > 0 )
 					{
-						if( this.InsideRectRegion( p.X , p.Y , 266 , 206 + n*SPR_BUILD_BUTTON ,
-											394 , 220 + n*SPR_BUILD_BUTTON ) == 1 )
+						if( this.InsideRectRegion( p.X , p.Y , 266 , 206 + n*14 ,
+											394 , 220 + n*14 ) == 1 )
 						{
 							CommandBuild = BuildId[ i ];
 						}
