@@ -342,7 +342,7 @@ public class SisterCities : Form
 			{
 				// Hiring places a worker on the castle's own cell for 150 gold; with too little
 				// gold the click does nothing and the menu stays open.
-				case 1 :
+				case CASTLE_CREATE :
 					if( Data.Gold >= 150 )
 					{
 						Workers[ MouseLocation ].Set( 1 , 0 );
@@ -351,15 +351,15 @@ public class SisterCities : Form
 						this.Mode = GameMode.MainMap;
 					}
 					break;
-				case 2 :
+				case CASTLE_SAVE :
 					this.Mode = GameMode.CastleSave;
 					break;
-				case 3 :
+				case CASTLE_LOAD :
 					this.Mode = GameMode.CastleLoad;
 					break;
 				// Ending the turn closes the menu first, so TurnEnd may still switch Mode to a
 				// victory or defeat screen.
-				case 4 :
+				case CASTLE_END :
 					ZeroCommand();
 					this.Mode = GameMode.MainMap;
 					this.TurnEnd();
@@ -761,44 +761,44 @@ public class SisterCities : Form
 			Sprites[6]						= new Sprite();
 			Sprites[6].Load( "image/cMainLetter.png" , 20 , 20 );
 
-			Sprites[7]						= new Sprite();
-			Sprites[7].Load( "image/hGround.png" , 74 , 64 );
+			Sprites[SPR_GROUND]				= new Sprite();
+			Sprites[SPR_GROUND].Load( "image/hGround.png" , 74 , 64 );
 
-			Sprites[8]						= new Sprite();
-			Sprites[8].Load( "image/hCastle.png" , 74 , 94 );
+			Sprites[SPR_BUILDING]			= new Sprite();
+			Sprites[SPR_BUILDING].Load( "image/hCastle.png" , 74 , 94 );
 
-			Sprites[9]						= new Sprite();
-			Sprites[9].Load( "image/hCommandCastle.png" , 32 , 32 );
+			Sprites[SPR_CASTLE_CMD]			= new Sprite();
+			Sprites[SPR_CASTLE_CMD].Load( "image/hCommandCastle.png" , 32 , 32 );
 
-			Sprites[10]						= new Sprite();
-			Sprites[10].Load( "image/hWorker.png" , 74 , 64 );
+			Sprites[SPR_WORKER]				= new Sprite();
+			Sprites[SPR_WORKER].Load( "image/hWorker.png" , 74 , 64 );
 
-			Sprites[11]						= new Sprite();
-			Sprites[11].Load( "image/hCommandWorker.png" , 32 , 32 );
+			Sprites[SPR_WORKER_CMD]			= new Sprite();
+			Sprites[SPR_WORKER_CMD].Load( "image/hCommandWorker.png" , 32 , 32 );
 
-			Sprites[12]						= new Sprite();
-			Sprites[12].Load( "image/hBuildDlg.png" , 320 , 240 );
+			Sprites[SPR_BUILD_DIALOG]		= new Sprite();
+			Sprites[SPR_BUILD_DIALOG].Load( "image/hBuildDlg.png" , 320 , 240 );
 
-			Sprites[13]						= new Sprite();
-			Sprites[13].Load( "image/hBuildText.png" , 128 , 14 );
+			Sprites[SPR_BUILD_TEXT]			= new Sprite();
+			Sprites[SPR_BUILD_TEXT].Load( "image/hBuildText.png" , 128 , 14 );
 
-			Sprites[14]						= new Sprite();
-			Sprites[14].Load( "image/cDlgButton.png" , 60 , 20 );
+			Sprites[SPR_BUILD_BUTTON]		= new Sprite();
+			Sprites[SPR_BUILD_BUTTON].Load( "image/cDlgButton.png" , 60 , 20 );
 
 			Sprites[15]						= new Sprite();
 			Sprites[15].Load( "image/hDataGrid.png" , 400 , 20 );
 
-			Sprites[16]						= new Sprite();
-			Sprites[16].Load( "image/hTitle.png" , 800 , 600 );
+			Sprites[SPR_TITLE]				= new Sprite();
+			Sprites[SPR_TITLE].Load( "image/hTitle.png" , 800 , 600 );
 
-			Sprites[17]						= new Sprite();
-			Sprites[17].Load( "image/hVictory.png" , 800 , 600 );
+			Sprites[SPR_VICTORY]			= new Sprite();
+			Sprites[SPR_VICTORY].Load( "image/hVictory.png" , 800 , 600 );
 
-			Sprites[18]						= new Sprite();
-			Sprites[18].Load( "image/hDefeat.png" , 800 , 600 );
+			Sprites[SPR_DEFEAT]				= new Sprite();
+			Sprites[SPR_DEFEAT].Load( "image/hDefeat.png" , 800 , 600 );
 
-			Sprites[19]						= new Sprite();
-			Sprites[19].Load( "image/hDlgInfo.png" , 130 , 160 );
+			Sprites[SPR_DIALOG_INFO]		= new Sprite();
+			Sprites[SPR_DIALOG_INFO].Load( "image/hDlgInfo.png" , 130 , 160 );
 
 			GameStart();
 			Mode	= GameMode.ScreenTitle ;
@@ -879,10 +879,10 @@ public class SisterCities : Form
 				{
 					x = 5;
 				}
-				Sprites[9].Draw( g , x , 15 + SelectionX * 58, 28 + SelectionY * 64 + ((SelectionX%2 == 0) ? 0 : 32 ) - 30 );
-				Sprites[9].Draw( g , y1 , 15 + SelectionX * 58 + 32, 28 + SelectionY * 64 + ((SelectionX%2 == 0) ? 0 : 32 ) - 30 );
-				Sprites[9].Draw( g , y2 , 15 + SelectionX * 58 + 64, 28 + SelectionY * 64 + ((SelectionX%2 == 0) ? 0 : 32 ) - 30 );
-				Sprites[9].Draw( g , y3 , 15 + SelectionX * 58 + 96, 28 + SelectionY * 64 + ((SelectionX%2 == 0) ? 0 : 32 ) - 30 );
+				Sprites[SPR_CASTLE_CMD].Draw( g , x , 15 + SelectionX * 58, 28 + SelectionY * 64 + ((SelectionX%2 == 0) ? 0 : 32 ) - 30 );
+				Sprites[SPR_CASTLE_CMD].Draw( g , y1 , 15 + SelectionX * 58 + 32, 28 + SelectionY * 64 + ((SelectionX%2 == 0) ? 0 : 32 ) - 30 );
+				Sprites[SPR_CASTLE_CMD].Draw( g , y2 , 15 + SelectionX * 58 + 64, 28 + SelectionY * 64 + ((SelectionX%2 == 0) ? 0 : 32 ) - 30 );
+				Sprites[SPR_CASTLE_CMD].Draw( g , y3 , 15 + SelectionX * 58 + 96, 28 + SelectionY * 64 + ((SelectionX%2 == 0) ? 0 : 32 ) - 30 );
 			}
 			else if( CommandWorker == 1 )
 			{
@@ -901,9 +901,9 @@ public class SisterCities : Form
 				{
 					y1 = 6;
 				}
-				Sprites[11].Draw( g , x , 15 + SelectionX * 58, 28 + SelectionY * 64 + ((SelectionX%2 == 0) ? 0 : 32 ) - 30 );
-				Sprites[11].Draw( g , y1 , 15 + SelectionX * 58 + 32, 28 + SelectionY * 64 + ((SelectionX%2 == 0) ? 0 : 32 ) - 30 );
-				Sprites[11].Draw( g , y2 , 15 + SelectionX * 58 + 64, 28 + SelectionY * 64 + ((SelectionX%2 == 0) ? 0 : 32 ) - 30 );
+				Sprites[SPR_WORKER_CMD].Draw( g , x , 15 + SelectionX * 58, 28 + SelectionY * 64 + ((SelectionX%2 == 0) ? 0 : 32 ) - 30 );
+				Sprites[SPR_WORKER_CMD].Draw( g , y1 , 15 + SelectionX * 58 + 32, 28 + SelectionY * 64 + ((SelectionX%2 == 0) ? 0 : 32 ) - 30 );
+				Sprites[SPR_WORKER_CMD].Draw( g , y2 , 15 + SelectionX * 58 + 64, 28 + SelectionY * 64 + ((SelectionX%2 == 0) ? 0 : 32 ) - 30 );
 			}
 
 			if( Mode == GameMode.CastleSave )
