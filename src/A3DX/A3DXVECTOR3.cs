@@ -68,7 +68,7 @@ namespace A3DX
         {
             // The screen point gets z = 0, so the triangle's z values still enter the dot
             // products.
-            A3DXVECTOR3 v1 = new A3DXVECTOR3((float)p.X,(float) p.Y, 0.0f);
+            A3DXVECTOR3 v1 = new A3DXVECTOR3(p.X, p.Y, 0.0f);
             A3DXVECTOR3 v = new A3DXVECTOR3(this.x, this.y, this.z);
             A3DXVECTOR3 c0 = new A3DXVECTOR3();
             A3DXVECTOR3 c1 = new A3DXVECTOR3();

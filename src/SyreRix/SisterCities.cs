@@ -378,7 +378,7 @@ public class SisterCities : Form
 				if( this.InsideRectRegion( x , y , 266 , 206 + n*14 ,
 							             394 , 220 + n*14 ) == 1 )
 				{
-					CommandBuild = (int)i;
+					CommandBuild = i;
 				}
 				n++;
 			}
@@ -411,7 +411,7 @@ public class SisterCities : Form
 				if( this.InsideRectRegion( x , y , 266 , 206 + n*14 ,
 							             394 , 220 + n*14 ) == 1 )
 				{
-					CommandBuild = (int)i;
+					CommandBuild = i;
 				}
 				n++;
 			}
@@ -441,7 +441,7 @@ public class SisterCities : Form
 				if( this.InsideRectRegion( x , y , 266 , 206 + n*14 ,
 							             394 , 220 + n*14 ) == 1 )
 				{
-					CommandBuild = (int)i;
+					CommandBuild = i;
 				}
 				n++;
 			}
@@ -513,13 +513,13 @@ public class SisterCities : Form
 						int px	= this.ox + x*58;
 						int py	= this.oy + y*64 + (x%2==0 ? 0 : 32);
 
-						A3DXVECTOR3 tr1	= new A3DXVECTOR3( (float)(px+16) , (float)(py + 0 ) , 0F);
-						A3DXVECTOR3 tr2	= new A3DXVECTOR3( (float)(px+0) , (float)(py + 32 ) , 0F);
-						A3DXVECTOR3 tr3	= new A3DXVECTOR3( (float)(px+16) , (float)(py + 64 ) , 0F);
+						A3DXVECTOR3 tr1	= new A3DXVECTOR3( px+16 , py + 0 , 0F);
+						A3DXVECTOR3 tr2	= new A3DXVECTOR3( px+0 , py + 32 , 0F);
+						A3DXVECTOR3 tr3	= new A3DXVECTOR3( px+16 , py + 64 , 0F);
 
-						A3DXVECTOR3 tr4	= new A3DXVECTOR3( (float)(px + 58) , (float)(py + 0 ) , 0F);
-						A3DXVECTOR3 tr5	= new A3DXVECTOR3( (float)(px + 74) , (float)(py + 32 ) , 0F);
-						A3DXVECTOR3 tr6	= new A3DXVECTOR3( (float)(px + 58) , (float)(py + 64 ) , 0F);
+						A3DXVECTOR3 tr4	= new A3DXVECTOR3( px + 58 , py + 0 , 0F);
+						A3DXVECTOR3 tr5	= new A3DXVECTOR3( px + 74 , py + 32 , 0F);
+						A3DXVECTOR3 tr6	= new A3DXVECTOR3( px + 58 , py + 64 , 0F);
 
 						// The left corner triangle (px+16,py), (px,py+32), (px+16,py+64) is the
 						// part of the hex inside the overlap with the previous column.
