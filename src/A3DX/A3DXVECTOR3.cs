@@ -69,14 +69,9 @@ namespace A3DX
             // The screen point gets z = 0, so the triangle's z values still enter the dot
             // products.
             A3DXVECTOR3 v1 = new A3DXVECTOR3(p.X, p.Y, 0.0f);
-            A3DXVECTOR3 v = new A3DXVECTOR3(this.x, this.y, this.z);
-            A3DXVECTOR3 c0 = new A3DXVECTOR3();
-            A3DXVECTOR3 c1 = new A3DXVECTOR3();
-            A3DXVECTOR3 c2 = new A3DXVECTOR3();
-
-            c0 = v3 - v; 
-            c1 = v2 - v; 
-            c2 = v1 - v; 
+            A3DXVECTOR3 c0 = v3 - this;
+            A3DXVECTOR3 c1 = v2 - this;
+            A3DXVECTOR3 c2 = v1 - this;
 
             float dot00 = c0.Dot(c0, c0);
             float dot01 = c0.Dot(c0, c1);

@@ -1470,35 +1470,23 @@ public class SisterCities : Form
 		
 		public				void				SaveFile( int i )
 		{
-			StringBuilder	sb		= new StringBuilder();
-			StringBuilder	sb1		= new StringBuilder();
-
-			sb				= SaveBasicData();
-			sb1				= SaveMapData();
-
 			// Slot i is stored as save<i>.txt in the current working directory and overwritten
 			// without asking.
 			string			s		= "save" + i.ToString() + ".txt";
 
 			using( StreamWriter sw = File.CreateText( s ) )
 			{
-					sw.WriteLine( sb.ToString() );
-					sw.WriteLine( sb1.ToString() );
+					sw.WriteLine( SaveBasicData().ToString() );
+					sw.WriteLine( SaveMapData().ToString() );
 			}
 		}
 
 		public				void				Save()
 		{
-			StringBuilder	sb		= new StringBuilder();
-			StringBuilder	sb1		= new StringBuilder();
-
-			sb				= SaveBasicData();
-			sb1				= SaveMapData();
-
 			using( StreamWriter sw = File.CreateText( "save.txt" ) )
 			{
-					sw.WriteLine( sb.ToString() );
-					sw.WriteLine( sb1.ToString() );
+					sw.WriteLine( SaveBasicData().ToString() );
+					sw.WriteLine( SaveMapData().ToString() );
 			}
 		}
 

@@ -18,18 +18,15 @@ namespace SyreRix
 
 		public void Draw(Graphics g, int i, int x, int y)
 		{
-			int index = 0;
-			int same  = 0;
-
 			// Frames fill rows left to right: with 32 px frames on a 128 px sheet, frame 5 is row
 			// 1, column 1.
-			same  = i * spriteWidth  / bmp.Width;
-			index = i * spriteWidth% bmp.Width / spriteWidth;
+			int row    = i * spriteWidth / bmp.Width;
+			int column = i * spriteWidth % bmp.Width / spriteWidth;
 
 			g.DrawImage(
 				bmp,
 				new Rectangle(x, y, spriteWidth, spriteHeight),
-				new Rectangle( spriteWidth * index, spriteHeight * same, spriteWidth, spriteHeight),
+				new Rectangle( spriteWidth * column, spriteHeight * row, spriteWidth, spriteHeight),
 				GraphicsUnit.Pixel);
 		}
 
