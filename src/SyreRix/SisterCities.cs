@@ -839,7 +839,7 @@ public class SisterCities : Form
 
 
 
-		#region Gtraphics Drawing Area
+		#region Graphics Drawing Area
 		private								void				ZodiacForm_Paint(object sender, PaintEventArgs e)
 		{
 			Graphics g		= e.Graphics;
@@ -868,42 +868,42 @@ public class SisterCities : Form
 			Sprites[15].Draw( g , 0 , 0 , 0 );
 			Sprites[15].Draw( g , 1 , 400 , 0 );
 			this.Render( g );
-			int x,y1,y2,y3;
+			int frame1,frame2,frame3,frame4;
 			if( CommandCastle == 1 )
 			{
-				x	= 0;
-				y1	= 7;
-				y2	= 8;
-				y3	= 9;
+				frame1	= 0;
+				frame2	= 7;
+				frame3	= 8;
+				frame4	= 9;
 				if( Data.Gold >= 150 )
 				{
-					x = 5;
+					frame1 = 5;
 				}
-				Sprites[SPR_CASTLE_CMD].Draw( g , x , 15 + SelectionX * 58, 28 + SelectionY * 64 + ((SelectionX%2 == 0) ? 0 : 32 ) - 30 );
-				Sprites[SPR_CASTLE_CMD].Draw( g , y1 , 15 + SelectionX * 58 + 32, 28 + SelectionY * 64 + ((SelectionX%2 == 0) ? 0 : 32 ) - 30 );
-				Sprites[SPR_CASTLE_CMD].Draw( g , y2 , 15 + SelectionX * 58 + 64, 28 + SelectionY * 64 + ((SelectionX%2 == 0) ? 0 : 32 ) - 30 );
-				Sprites[SPR_CASTLE_CMD].Draw( g , y3 , 15 + SelectionX * 58 + 96, 28 + SelectionY * 64 + ((SelectionX%2 == 0) ? 0 : 32 ) - 30 );
+				Sprites[SPR_CASTLE_CMD].Draw( g , frame1 , 15 + SelectionX * 58, 28 + SelectionY * 64 + ((SelectionX%2 == 0) ? 0 : 32 ) - 30 );
+				Sprites[SPR_CASTLE_CMD].Draw( g , frame2 , 15 + SelectionX * 58 + 32, 28 + SelectionY * 64 + ((SelectionX%2 == 0) ? 0 : 32 ) - 30 );
+				Sprites[SPR_CASTLE_CMD].Draw( g , frame3 , 15 + SelectionX * 58 + 64, 28 + SelectionY * 64 + ((SelectionX%2 == 0) ? 0 : 32 ) - 30 );
+				Sprites[SPR_CASTLE_CMD].Draw( g , frame4 , 15 + SelectionX * 58 + 96, 28 + SelectionY * 64 + ((SelectionX%2 == 0) ? 0 : 32 ) - 30 );
 			}
 			else if( CommandWorker == 1 )
 			{
-				x	= 0;
-				y1	= 1;
-				y2	= 9;
+				frame1	= 0;
+				frame2	= 1;
+				frame3	= 9;
 				
 				int n = GetNumber( SelectionY , SelectionX );
 				if( Workers[ n ].AlreadyMoved == 0 )
 				{
-					x = 5;
+					frame1 = 5;
 				}
 				// The worker menu's build icon is enabled only on an empty cell and when the
 				// worker has not built this turn.
 				if( Building[ n ].Type == 0 && Workers[ MouseLocation ].AlreadyBuilt == 0 )
 				{
-					y1 = 6;
+					frame2 = 6;
 				}
-				Sprites[SPR_WORKER_CMD].Draw( g , x , 15 + SelectionX * 58, 28 + SelectionY * 64 + ((SelectionX%2 == 0) ? 0 : 32 ) - 30 );
-				Sprites[SPR_WORKER_CMD].Draw( g , y1 , 15 + SelectionX * 58 + 32, 28 + SelectionY * 64 + ((SelectionX%2 == 0) ? 0 : 32 ) - 30 );
-				Sprites[SPR_WORKER_CMD].Draw( g , y2 , 15 + SelectionX * 58 + 64, 28 + SelectionY * 64 + ((SelectionX%2 == 0) ? 0 : 32 ) - 30 );
+				Sprites[SPR_WORKER_CMD].Draw( g , frame1 , 15 + SelectionX * 58, 28 + SelectionY * 64 + ((SelectionX%2 == 0) ? 0 : 32 ) - 30 );
+				Sprites[SPR_WORKER_CMD].Draw( g , frame2 , 15 + SelectionX * 58 + 32, 28 + SelectionY * 64 + ((SelectionX%2 == 0) ? 0 : 32 ) - 30 );
+				Sprites[SPR_WORKER_CMD].Draw( g , frame3 , 15 + SelectionX * 58 + 64, 28 + SelectionY * 64 + ((SelectionX%2 == 0) ? 0 : 32 ) - 30 );
 			}
 
 			if( Mode == GameMode.CastleSave )
@@ -1399,7 +1399,7 @@ public class SisterCities : Form
 		}
 		#endregion
 
-		#region Grapphics
+		#region Graphics
 		/// <summary>
 		/// Returns 1 only for points strictly inside the rectangle; points on an edge give 0.
 		/// </summary>
