@@ -1468,11 +1468,11 @@ public class SisterCities : Form
 			this.CastleLoadFromScreen( p.X , p.Y );
 		}
 		
-		public				void				SaveFile( int i )
+		public				void				SaveFile( int slot )
 		{
-			// Slot i is stored as save<i>.txt in the current working directory and overwritten
+			// A slot is stored as save<slot>.txt in the current working directory and overwritten
 			// without asking.
-			string			s		= "save" + i.ToString() + ".txt";
+			string			s		= "save" + slot.ToString() + ".txt";
 
 			using( StreamWriter sw = File.CreateText( s ) )
 			{
@@ -1494,11 +1494,11 @@ public class SisterCities : Form
 		/// A missing slot file is ignored and the current game is kept; a short or malformed line
 		/// throws from int.Parse or an index out of range.
 		/// </summary>
-		public				void				LoadFile( int a )
+		public				void				LoadFile( int slot )
 		{
 			int			i		= 0;
 
-			string s			= "save" + a.ToString() + ".txt";
+			string s			= "save" + slot.ToString() + ".txt";
 			if( !File.Exists( s ) )
 				return;
 
